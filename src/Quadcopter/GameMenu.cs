@@ -635,6 +635,7 @@ namespace Quadcopter {
 
             physxSubMenu.AddMenuItem(itemPhysxGravity);
             physxSubMenu.AddMenuItem(itemPhysxCollision);
+            physxSubMenu.AddMenuItem(itemPhysxUsePID);
             physxSubMenu.AddMenuItem(itemPhysxP);
             physxSubMenu.AddMenuItem(itemPhysxI);
             physxSubMenu.AddMenuItem(itemPhysxD);
@@ -708,6 +709,7 @@ namespace Quadcopter {
             visualSubMenu.AddMenuItem(itemVisualShowOSD);
             visualSubMenu.AddMenuItem(itemVisualShowReticle);
             visualSubMenu.AddMenuItem(itemVisualShowStick);
+            visualSubMenu.AddMenuItem(itemVisualShowTrails);
             visualSubMenu.AddMenuItem(itemVisualShowCollisionBox);
             visualSubMenu.AddMenuItem(itemVisualShowDroneModel);
             visualSubMenu.AddMenuItem(itemVisualShowProps);
