@@ -73,7 +73,6 @@ namespace GTA
 
         public static IReadOnlyList<Entity> Entities => entities;
         public static IReadOnlyList<Blip> Blips => blips;
-        public static int ParticleEffects => effects.Count;
 
         static StandIn() { Reset(); }
 

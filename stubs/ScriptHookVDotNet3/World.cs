@@ -147,22 +147,15 @@ namespace GTA
 
     public class TaskInvoker
     {
-        readonly Ped ped;
-        internal TaskInvoker(Ped ped) { this.ped = ped; }
-
-        public void PlayAnimation(string animDict, string animName, float blendInSpeed, float blendOutSpeed, int duration, AnimationFlags flags, float playbackRate)
-        {
-            ped.Animation = animDict + "/" + animName;
-        }
+        /// <summary>The stand-in world has no animation.</summary>
+        public void PlayAnimation(string animDict, string animName, float blendInSpeed, float blendOutSpeed, int duration, AnimationFlags flags, float playbackRate) { }
     }
 
     public class Ped : Entity
     {
         internal Ped(Model model, Vector3 pos) : base(model, pos) { }
 
-        /// <summary>The animation playing, as dictionary/name.</summary>
-        public string Animation { get; internal set; }
-        public TaskInvoker Task => new TaskInvoker(this);
+        public TaskInvoker Task => new TaskInvoker();
         public PedBoneCollection Bones => new PedBoneCollection(this);
 
         public Ped Clone(float heading)

@@ -87,11 +87,6 @@ namespace GTA.Math
             return new float[] { X, Y, Z };
         }
 
-        public static float Distance(Vector3 position1, Vector3 position2)
-        {
-            return (position1 - position2).Length();
-        }
-
         public static Vector3 Cross(Vector3 left, Vector3 right)
         {
             return new Vector3(
