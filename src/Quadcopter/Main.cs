@@ -24,6 +24,7 @@ namespace Quadcopter
         OSD_Betaflight osd;
         CustomSprite reticle;
         bool isPaused;
+        bool wasInvincible;
 
         public Main()
         {
@@ -56,8 +57,12 @@ namespace Quadcopter
             osd = new OSD_Betaflight();
             reticle = new CustomSprite("scripts/Quadcopter/img/reticle.png", new SizeF(30f, 30f), new PointF(GTA.UI.Screen.Width / 2, GTA.UI.Screen.Height / 2), Color.White);
             isPaused = false;
+            // Drone.ApplyCam renders only the drone's own cameras; the pilot's is made to render here.
+            if (GameSettings.Get.camMode == GameSettings.CameraMode.PlayerDynamic)
+                World.RenderingCamera = clone.cam;
             // The pilot clone stands in for the player's character while the drone flies.
             SetPlayerHidden(true);
+            wasInvincible = Game.Player.Character.IsInvincible;
             Game.Player.Character.IsInvincible = GameSettings.Get.gameplayIsInvincible;
         }
 
@@ -96,6 +101,8 @@ namespace Quadcopter
                     clone.RefreshCamMode();
                 else
                     drone.ApplyCam();
+                // Stored at once, so the menu's reload on entry keeps the mode on screen.
+                set.SaveSettings();
             }
 
             drone.Update(gamepad);
@@ -128,6 +135,9 @@ namespace Quadcopter
             drone.Delete();
             clone.Delete();
             SetPlayerHidden(false);
+            Game.Player.Character.IsInvincible = wasInvincible;
+            // The menu is left through Exit without being closed, so nothing else saves its last changes.
+            GameSettings.Get.SaveSettings();
             if (menu.ExitModCode == GameMenu.ExitModCodeEnum.TeleportHere)
                 Game.Player.Character.Position = lastPosition;
             drone = null;

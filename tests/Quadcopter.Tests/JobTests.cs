@@ -159,10 +159,15 @@ namespace Quadcopter.Tests
             Tap(Control.FrontendX);
             Assert.True((DroneRotation * Vector3.UnitZ).Z < -0.99f, "not flipped: " + DroneRotation);
 
+            Press(Keys.F5, Keys.F5);
             Camera firstPerson = World.RenderingCamera;
             Tap(Control.FrontendY);
             Assert.Equal(CameraMode.ThirdPerson, Settings.camMode);
             Assert.NotSame(firstPerson, World.RenderingCamera);
+            // The menu reloads the settings file on entry; the mode the button chose is in it.
+            Press(Keys.F5, Keys.F5);
+            Tap(Control.FrontendY);
+            Assert.Equal(CameraMode.Follow, Settings.camMode);
             Assert.Empty(StandIn.Errors);
         }
 
@@ -196,6 +201,11 @@ namespace Quadcopter.Tests
             StandIn.Pad[Control.FrontendAxisY] = -1;
             Run(60);
             Assert.True(World.RenderingCamera.FieldOfView < near - 10, $"{near} -> {World.RenderingCamera.FieldOfView}");
+
+            // A stored Player Dynamic mode renders the pilot's camera from the start.
+            Press(Keys.F5, Keys.F5, Keys.Back, Keys.Up, Keys.Up, Keys.Enter, Keys.Enter, Keys.F5);
+            pilot = StandIn.Entities.OfType<Ped>().Last();
+            Assert.Equal(pilot.Position + new Vector3(0, 0, 0.8f), World.RenderingCamera.Position);
             Assert.Empty(StandIn.Errors);
         }
 
@@ -282,8 +292,11 @@ namespace Quadcopter.Tests
         public void ExitsEndDroneModeBackAtThePlayerOrWithThePlayerTeleportedToTheDrone()
         {
             Ped player = Game.Player.Character;
-            Press(Keys.F5, Keys.F5, Keys.Up, Keys.Enter, Keys.Enter);
+            Assert.False(player.IsInvincible);
+            Press(Keys.F5, Keys.F5, Keys.Left, Keys.Up, Keys.Enter, Keys.Enter);
 
+            Assert.Contains("<audioVolume>0.9</audioVolume>", File.ReadAllText(SettingsFile));
+            Assert.False(player.IsInvincible);
             Assert.Equal(new Entity[] { player }, StandIn.Entities);
             Assert.Empty(StandIn.Blips);
             Assert.Null(World.RenderingCamera);
