@@ -68,8 +68,7 @@ namespace Quadcopter {
                 Vector3 camPos = ped.Position;
                 cam.FieldOfView = this.CalculateFOV((lookAt - camPos).Length());
 
-                Quaternion camQ = new Quaternion();
-                camQ.RotateTransform(cam.Rotation);
+                Quaternion camQ = Quaternion.Euler(cam.Rotation);
                 audio.SetListener(camPos, Vector3.Zero, camQ);
             }
         }

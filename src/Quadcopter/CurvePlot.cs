@@ -142,11 +142,11 @@ namespace Quadcopter
 				NativesExtended_UI.DRAW_DOT(graphpos_x + 0.5f * graphsize * val[eRi, i] / a_w, graphpos_y - 0.5f * graphsize * val[eRv, i] / max, dotradius, ydrcolors[eRv]);
 				NativesExtended_UI.DRAW_DOT(graphpos_x + 0.5f * graphsize * val[eYi, i] / a_w, graphpos_y - 0.5f * graphsize * val[eYv, i] / max, dotradius, ydrcolors[eYv]);
 			}
-			// The live dot uses the same inversion settings as flight, so it sits on the curve the
-			// drone actually follows.
-			current[ePi] = GameSettings.Get.gamepadInvPitch ? -gamepad.StickRight_Y : gamepad.StickRight_Y;
-			current[eRi] = GameSettings.Get.gamepadInvRoll ? -gamepad.StickRight_X : gamepad.StickRight_X;
-			current[eYi] = GameSettings.Get.gamepadInvYaw ? -gamepad.StickLeft_X : gamepad.StickLeft_X;
+			// The live dot takes the sticks as GamePad gives them to flight, already inverted, so it
+			// sits on the curve the drone actually follows.
+			current[ePi] = gamepad.StickRight_Y;
+			current[eRi] = gamepad.StickRight_X;
+			current[eYi] = gamepad.StickLeft_X;
 
 			current[ePv] = rates.CalculateDegSecPitch(current[ePi]);
 			current[eRv] = rates.CalculateDegSecRoll(current[eRi]);

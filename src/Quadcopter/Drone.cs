@@ -706,10 +706,8 @@ namespace Quadcopter
         {
             Vector3 force;
             Vector3 direction = currentState.vel.Normalized;
-            // This is a component-wise product, so each axis gets -dragCoef * v_axis * |v_axis| /
-            // |v|. Each axis therefore keeps its sign opposing the motion, and the magnitude grows
-            // with speed.
-            force = Vector3.Multiply(currentState.vel, -1.0f * direction * dragCoef);
+            // Drag of magnitude dragCoef * |v|^2 against the motion, as ApplyDragThrust sizes it.
+            force = -1.0f * direction * dragCoef * currentState.vel.LengthSquared();
             NativesExtended_ENTITY.APPLY_FORCE_TO_ENTITY_CENTER_OF_MASS(collider, force, false, false, true);
 
             // Thrust acts along the drone's own up axis, so tilting the drone turns part of it
@@ -812,9 +810,9 @@ namespace Quadcopter
         {
             for (int i = 0; i < 4; i++)
             {
-                // The sources are indexed like propPosLocal and prop[], so each sound plays at the
-                // rotor whose speed it reflects.
-                propPosGlobal[i] = currentState.pos + currentState.rot.RotateTransform(propPosLocal[i]);
+                // The sources are indexed like propPosLocal and prop[], which work in the
+                // collider's axes, so each sound plays at the rotor whose speed it reflects.
+                propPosGlobal[i] = currentState.pos + (currentState.rot * colliderRotLocal).RotateTransform(propPosLocal[i]);
                 audio.SetSourcePosVel(i, propPosGlobal[i], currentState.vel);
                 audio.SetSourceSound(i, prop[i]);
             }

@@ -47,9 +47,7 @@ namespace Quadcopter {
         }
 
         public Quaternion GetQuaternion() {
-            Quaternion q = new Quaternion();
-            q.RotateTransform(cam.Rotation);
-            return q;
+            return Quaternion.Euler(cam.Rotation);
         }
     }
 }

@@ -175,12 +175,6 @@ namespace GTA
             return new Vector3((float)(pitch * 180 / System.Math.PI), (float)(roll * 180 / System.Math.PI), (float)(yaw * 180 / System.Math.PI));
         }
 
-        public static Quaternion FromEuler(Vector3 r)
-        {
-            float d = (float)System.Math.PI / 180;
-            return Quaternion.RotationAxis(Vector3.UnitZ, r.Z * d) * Quaternion.RotationAxis(Vector3.UnitX, r.X * d) * Quaternion.RotationAxis(Vector3.UnitY, r.Y * d);
-        }
-
         /// <summary>The camera that renders: the rendering script camera, or the game's own behind the player.</summary>
         static void View(out Vector3 pos, out Vector3 rot, out float fov)
         {
@@ -197,7 +191,7 @@ namespace GTA
         {
             Vector3 pos, rot; float fov;
             View(out pos, out rot, out fov);
-            Vector3 v = Quaternion.Conjugate(FromEuler(rot)) * (world - pos);
+            Vector3 v = Quaternion.Conjugate(Quaternion.Euler(rot)) * (world - pos);
             screen = PointF.Empty;
             if (v.Y <= 0.01f)
                 return false;

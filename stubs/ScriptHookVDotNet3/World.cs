@@ -81,7 +81,7 @@ namespace GTA
         public Vector3 Rotation
         {
             get { return StandIn.ToEuler(Quaternion); }
-            set { Quaternion = StandIn.FromEuler(value); }
+            set { Quaternion = Quaternion.Euler(value); }
         }
 
         public Vector3 Velocity
@@ -112,7 +112,7 @@ namespace GTA
         {
             parent = entity;
             attachOffset = offset;
-            attachRotation = StandIn.FromEuler(rotation);
+            attachRotation = Quaternion.Euler(rotation);
         }
 
         public void AttachTo(EntityBone bone, Vector3 offset, Vector3 rotation)

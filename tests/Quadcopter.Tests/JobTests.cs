@@ -100,6 +100,31 @@ namespace Quadcopter.Tests
         }
 
         [Fact]
+        public void RollingRightAndLeftSlideTheDroneEqualAndOppositeWays()
+        {
+            Vector3 Slide(float roll)
+            {
+                StandIn.Reset();
+                StandIn.Load(typeof(Main).Assembly);
+                Press(Keys.F5);
+                StandIn.Pad[Control.FrontendAxisY] = -1;
+                Run(60);
+                StandIn.Pad[Control.FrontendAxisY] = 0;
+                StandIn.Pad[Control.FrontendRightAxisX] = roll;
+                Run(10);
+                StandIn.Pad[Control.FrontendRightAxisX] = 0;
+                Run(120);
+                return Collider.Velocity;
+            }
+            Vector3 right = Slide(0.5f), left = Slide(-0.5f);
+
+            Assert.True(right.X > 5, "right roll: " + right);
+            Assert.Equal(right.X, -left.X, 2);
+            Assert.Equal(right.Z, left.Z, 2);
+            Assert.Empty(StandIn.Errors);
+        }
+
+        [Fact]
         public void ArmingIsRefusedWithThrottleUpAcceptedWithThrottleLowAndEndsOnRelease()
         {
             Settings.droneArming = true;
@@ -236,9 +261,14 @@ namespace Quadcopter.Tests
         [Fact]
         public void ControlSubmenuDrawsTheRateCurveAndGamepadSubmenuTheAxisMonitorUntilLeft()
         {
+            Settings.gamepadInvPitch = true;
+            StandIn.Pad[Control.FrontendRightAxisY] = -0.5f;
             Press(Keys.F5, Keys.F5, Keys.Down, Keys.Down, Keys.Enter);
             Assert.True(Drawn("PITCH"));
             Assert.False(Drawn("FIRE"));
+            // The live pitch dot (green, three times a curve dot) sits at the inverted stick, -0.5.
+            StandIn.Rect dot = StandIn.Last.Rects.Single(r => r.Height > 0.02f && r.Color.G == 255 && r.Color.R == 0);
+            Assert.True(dot.X < 0.6f, "live dot at " + dot.X);
 
             Press(Keys.Back);
             Assert.False(Drawn("PITCH"));

@@ -184,6 +184,35 @@ namespace Quadcopter.Tests
         }
 
         [Fact]
+        public void DragIsDragCoefTimesSpeedSquaredAgainstTheMotion()
+        {
+            Press(System.Windows.Forms.Keys.F5);
+            Entity collider = Collider;
+            collider.Position = new Vector3(0, 0, 100);
+            Vector3 velocity = new Vector3(6, -8, 0);
+            collider.Velocity = velocity;
+            Run(1);
+
+            float gForce = 20 * Settings.physxGScale, maxThrust = gForce * (1 + Settings.droneMaxRelLoad);
+            float dragCoef = (float)Math.Sqrt(maxThrust * maxThrust - gForce * gForce) / (Settings.droneMaxVel * Settings.droneMaxVel);
+            Vector3 change = (collider.Velocity - velocity) / StandIn.FrameTime;
+            Assert.Equal(-dragCoef * 10 * 6, change.X, 3);
+            Assert.Equal(dragCoef * 10 * 8, change.Y, 3);
+        }
+
+        [Fact]
+        public void FollowCameraListenerFacesWhereTheCameraLooks()
+        {
+            FollowPointCam follow = new FollowPointCam(3);
+            Vector3 target = new Vector3(10, 10, 5);
+            follow.Update(target);
+
+            Vector3 look = follow.GetQuaternion() * Vector3.UnitY;
+            Vector3 expected = (target - follow.cam.Position).Normalized;
+            Assert.True((look - expected).Length() < 1e-4f, $"looks along {look}, camera along {expected}");
+        }
+
+        [Fact]
         public void EnumNextAndPreviousWrapAtTheEnds()
         {
             Assert.Equal(CameraMode.ThirdPerson, CameraMode.FirstPerson.Next());

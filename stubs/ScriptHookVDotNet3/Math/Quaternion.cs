@@ -101,6 +101,15 @@ namespace GTA.Math
             return new Quaternion(a.X * sin, a.Y * sin, a.Z * sin, (float)System.Math.Cos(half));
         }
 
+        /// <summary>
+        /// Rotation of Euler angles in degrees (pitch X, roll Y, yaw Z): turned about Z, then X, then Y.
+        /// </summary>
+        public static Quaternion Euler(Vector3 euler)
+        {
+            float d = (float)System.Math.PI / 180;
+            return RotationAxis(Vector3.UnitZ, euler.Z * d) * RotationAxis(Vector3.UnitX, euler.X * d) * RotationAxis(Vector3.UnitY, euler.Y * d);
+        }
+
         public static Quaternion Conjugate(Quaternion quaternion)
         {
             return new Quaternion(-quaternion.X, -quaternion.Y, -quaternion.Z, quaternion.W);

@@ -101,14 +101,6 @@ namespace GTA.Math
         }
 
         /// <summary>
-        /// Per-component product.
-        /// </summary>
-        public static Vector3 Multiply(Vector3 left, Vector3 right)
-        {
-            return new Vector3(left.X * right.X, left.Y * right.Y, left.Z * right.Z);
-        }
-
-        /// <summary>
         /// Unsigned angle between two vectors in degrees (0..180); 0 if either is zero.
         /// </summary>
         public static float Angle(Vector3 from, Vector3 to)
