@@ -331,7 +331,6 @@ namespace Quadcopter
             cam1.Delete();
             cam3.Delete();
             camF.Delete();
-            collider.Delete();
             blip.Delete();
 
             // delete collider last(camera are attached to it)
@@ -801,6 +800,7 @@ namespace Quadcopter
             {
                 forwardVector = currentState.rot.RotateTransform(Vector3.UnitY);
                 mapRotation = (int)Utils.GetHeading(forwardVector);
+                Function.Call(Hash.UNLOCK_MINIMAP_ANGLE);
             }
             // The blip always turns to the current heading, whichever camera is active.
             blip.Rotation = mapRotation;

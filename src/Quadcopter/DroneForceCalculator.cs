@@ -39,8 +39,8 @@ namespace Quadcopter
             // Gravity scales with mass while thrust divides by it, so the two balance only at mass
             // 1.
             Vector3 grav = Vector3.WorldDown * 9.8f * mass * gravityMultiplier;
-            // Drag is linear in velocity, with coefficient 0.6.
-            Vector3 drag = this.velocity * dragCoeff;
+            // Drag is linear in velocity, with coefficient 0.6, against the motion.
+            Vector3 drag = this.velocity * -dragCoeff;
             return thr + grav + drag;
         }
     }

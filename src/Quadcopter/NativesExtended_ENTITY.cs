@@ -51,8 +51,8 @@ namespace Quadcopter
                 flags |= 1 << 0;
 
 
-            int opFlag = 0;
-            int opType = 0;
+            int opFlag = (int)flags;
+            int opType = boneIndex;
             bool addInitOffs = false;
             bool useFallback = true;
             bool fallbackDet = true;

@@ -16,6 +16,7 @@ namespace Quadcopter {
         public override void Reset() {
             errorP = Vector3.Zero;
             errorI = Vector3.Zero;
+            errorD = Vector3.Zero;
         }
         public void Update(Quaternion ist, Quaternion soll, float dT) {
             // A zero frame time would divide by zero in the derivative.

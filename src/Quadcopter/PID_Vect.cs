@@ -14,6 +14,7 @@ namespace Quadcopter {
         public override void Reset() {
             errorP = Vector3.Zero;
             errorI = Vector3.Zero;
+            errorD = Vector3.Zero;
         }
         public void Update(Vector3 ist, Vector3 soll, float dT) {
             // A zero frame time would divide by zero in the derivative.

@@ -8,7 +8,7 @@ namespace GTA.Native
     public enum Hash
     {
         SET_OBJECT_PHYSICS_PARAMS, SET_ENTITY_COLLISION, SET_ENTITY_DYNAMIC, SET_ENTITY_QUATERNION,
-        APPLY_FORCE_TO_ENTITY_CENTER_OF_MASS, APPLY_FORCE_TO_ENTITY, LOCK_MINIMAP_ANGLE, HIDE_HUD_AND_RADAR_THIS_FRAME,
+        APPLY_FORCE_TO_ENTITY_CENTER_OF_MASS, APPLY_FORCE_TO_ENTITY, LOCK_MINIMAP_ANGLE, UNLOCK_MINIMAP_ANGLE, HIDE_HUD_AND_RADAR_THIS_FRAME,
         GET_ASPECT_RATIO, GET_HUD_SCREEN_POSITION_FROM_WORLD_POSITION, DRAW_RECT,
         SET_TEXT_FONT, SET_TEXT_SCALE, SET_TEXT_COLOUR, SET_TEXT_CENTRE, SET_TEXT_RIGHT_JUSTIFY, SET_TEXT_WRAP, SET_TEXT_OUTLINE,
         BEGIN_TEXT_COMMAND_DISPLAY_TEXT, ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME, END_TEXT_COMMAND_DISPLAY_TEXT
@@ -90,6 +90,9 @@ namespace GTA.Native
                     return null;
                 case Hash.LOCK_MINIMAP_ANGLE:
                     StandIn.MinimapAngle = a[0].I;
+                    return null;
+                case Hash.UNLOCK_MINIMAP_ANGLE:
+                    StandIn.MinimapAngle = null;
                     return null;
                 case Hash.HIDE_HUD_AND_RADAR_THIS_FRAME:
                     StandIn.Current.HudHidden = true;

@@ -4,6 +4,7 @@ using System.IO;
 using System.Text;
 using GTA;
 using GTA.Math;
+using GTA.Native;
 using SimpleUI;
 using Xunit;
 using CameraMode = Quadcopter.GameSettings.CameraMode;
@@ -198,6 +199,22 @@ namespace Quadcopter.Tests
             Vector3 change = (collider.Velocity - velocity) / StandIn.FrameTime;
             Assert.Equal(-dragCoef * 10 * 6, change.X, 3);
             Assert.Equal(dragCoef * 10 * 8, change.Y, 3);
+
+            Vector3 force = new DroneForceCalculator(1, Vector3.Zero, velocity, Quaternion.Identity).CalculateForce(0, 1, 1);
+            Assert.Equal(-0.6f * 6, force.X, 4);
+            Assert.Equal(0.6f * 8, force.Y, 4);
+        }
+
+        [Fact]
+        public void AStrongMomentumTurnsTheEntityAtOnce()
+        {
+            Prop prop = World.CreateProp(new Model("prop_cs_phone_01"), new Vector3(0, 0, 10), true, false);
+            Function.Call(Hash.SET_OBJECT_PHYSICS_PARAMS, prop, 1f, 0f);
+            NativesExtended_ENTITY.APPLY_MOMENTUM_TO_ENTITY(prop, Vector3.UnitZ, 0, true, true);
+            Run(1);
+
+            // As an impulse it sets the turn rate to 1 rad/s at once, less the stand-in's damping.
+            Assert.Equal(0.98f * StandIn.FrameTime, prop.Quaternion.Angle, 4);
         }
 
         [Fact]
