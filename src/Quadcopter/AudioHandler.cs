@@ -9,7 +9,7 @@ namespace Quadcopter {
     /// by speed.
     /// </summary>
     internal class AudioHandler {
-        public enum eRPM { mid, hgh };
+        public enum eRPM { mid, high };
 
         private IntPtr alDevice;
         private IntPtr alContext;
@@ -19,7 +19,7 @@ namespace Quadcopter {
 
         private uint[] buffer;
         /// <summary>
-        /// Index as NUM_PROP * rpmSlot + prop: 0-3 are mid, 4-7 are hgh.
+        /// Index as NUM_PROP * rpmSlot + prop: 0-3 are mid, 4-7 are high.
         /// </summary>
         private uint[] source;
         float timeScale = 1.0f;
@@ -108,7 +108,7 @@ namespace Quadcopter {
             AL10.alGenBuffers(1, out buffer[(int)slot]);
             CheckError("Could not alGenBuffers", alDevice);
 
-            AL10.alBufferData(buffer[(int)slot], (int)waveFile.SoundFormat1, waveFile.Data, waveFile.Data.Length, (int)waveFile.SampleRate);
+            AL10.alBufferData(buffer[(int)slot], (int)waveFile.SoundFormat, waveFile.Data, waveFile.Data.Length, (int)waveFile.SampleRate);
             CheckError("Could not alBufferData", alDevice);
         }
 

@@ -117,7 +117,7 @@ namespace Quadcopter
             get { return isArmed; }
         }
 
-        public void ApplyDragThrust2()
+        public void ApplyCalculatorMass()
         {
             forceCalculator.mass = GameSettings.Get.droneMass;
         }
@@ -284,7 +284,7 @@ namespace Quadcopter
             audio = new AudioHandler();
             audio.Initialize();
             audio.LoadSound("scripts/Quadcopter/sounds/AudioLow.wav", AudioHandler.eRPM.mid);
-            audio.LoadSound("scripts/Quadcopter/sounds/AudioHigh.wav", AudioHandler.eRPM.hgh);
+            audio.LoadSound("scripts/Quadcopter/sounds/AudioHigh.wav", AudioHandler.eRPM.high);
             audio.SetSources(pos, vel);
             audio.PlaySources();
 
@@ -716,7 +716,7 @@ namespace Quadcopter
             appliedThrottle = contThrottle;
         }
 
-        void UpdateForce2(in float contThrottle)
+        void UpdateForceFromCalculator(in float contThrottle)
         {
             forceCalculator.orientation = collider.Quaternion;
             forceCalculator.velocity = collider.Velocity;

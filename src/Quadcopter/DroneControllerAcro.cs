@@ -46,8 +46,8 @@ namespace Quadcopter {
             float rotSpeedRoll = this.rates.CalculateDegSecRoll(contRoll);
 
             //Calculate Quaternion from DegSecs [x, y, z]
-            Vector3 Angvel = (new Vector3(this.rates.CalculateDegSecPitch(contPitch), rotSpeedRoll, rotSpeedYaw))*Game.LastFrameTime;
-            float magnitude = Angvel.Length();
+            Vector3 angVel = (new Vector3(this.rates.CalculateDegSecPitch(contPitch), rotSpeedRoll, rotSpeedYaw))*Game.LastFrameTime;
+            float magnitude = angVel.Length();
 
             Quaternion desiredAngularVelocity;
             // A zero rotation stays identity, because the axis can't be normalized.
@@ -55,10 +55,10 @@ namespace Quadcopter {
                 desiredAngularVelocity = Quaternion.Identity;
             } else {
                 // Convert back to angle
-                Angvel /= magnitude;
+                angVel /= magnitude;
                 // The per-axis degrees are treated as one rotation about their combined axis.
                 magnitude = Utils.DegToRad(magnitude);
-                desiredAngularVelocity = new Quaternion(Angvel, magnitude);
+                desiredAngularVelocity = new Quaternion(angVel, magnitude);
             }
 
 

@@ -815,7 +815,7 @@ namespace Quadcopter {
         /// Toggles the menu: it reopens the last menu that was shown, or closes the one that is
         /// open.
         /// </summary>
-        public void OpenCloseLastMenuMenu() {
+        public void OpenCloseLastMenu() {
             menuPool.OpenCloseLastMenu();
         }
 

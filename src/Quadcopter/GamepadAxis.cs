@@ -56,9 +56,8 @@ namespace Quadcopter
 
 			GTA.Native.Function.Call(Hash.DRAW_RECT, graphpos_x, graphpos_y, graphsize_w / a_w, graphsize_h, bggraphbgrcolor.R, bggraphbgrcolor.G, bggraphbgrcolor.B, bggraphbgrcolor.A);
 
-			// Despite its name, this is the X coordinate of the left edge of the content area, one
-			// line width inside the border.
-			float graphposY = graphpos_x - (graphsize_w * 0.5f - linesize) / a_w;
+			// The left edge of the content area, one line width inside the border.
+			float contentLeftX = graphpos_x - (graphsize_w * 0.5f - linesize) / a_w;
 			float valsize_w = 0.08f / a_w;
 			// Bar width is the inner width minus four line widths and two label columns, so bars
 			// start just right of the labels.
@@ -66,21 +65,21 @@ namespace Quadcopter
 
 			// Row r is centred at graphpos_y + (r - 6.5 + 0.5) * height / 13; axis labels use rows
 			// 0, 2, 4 and 6, button labels rows 8 to 12.
-			NativesExtended_UI.DRAW_TEXT(graphposY, graphpos_y + ((0 + 0.5f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eR], "ROLL");
-			NativesExtended_UI.DRAW_TEXT(graphposY, graphpos_y + ((2 + 0.5f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eP], "PITCH");
-			NativesExtended_UI.DRAW_TEXT(graphposY, graphpos_y + ((4 + 0.5f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eY], "YAW");
-			NativesExtended_UI.DRAW_TEXT(graphposY, graphpos_y + ((6 + 0.5f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eT], "THROTTLE");
-			NativesExtended_UI.DRAW_TEXT(graphposY, graphpos_y + ((8 + 0.0f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eB], "FIRE");
-			NativesExtended_UI.DRAW_TEXT(graphposY, graphpos_y + ((9 + 0.0f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eB], "UNSTUCK");
-			NativesExtended_UI.DRAW_TEXT(graphposY, graphpos_y + ((10 + 0.0f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eB], "FLIP");
-			NativesExtended_UI.DRAW_TEXT(graphposY, graphpos_y + ((11 + 0.0f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eB], "CAM");
-			NativesExtended_UI.DRAW_TEXT(graphposY, graphpos_y + ((12 + 0.0f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eB], "ARM");
+			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((0 + 0.5f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eR], "ROLL");
+			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((2 + 0.5f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eP], "PITCH");
+			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((4 + 0.5f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eY], "YAW");
+			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((6 + 0.5f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eT], "THROTTLE");
+			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((8 + 0.0f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eB], "FIRE");
+			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((9 + 0.0f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eB], "UNSTUCK");
+			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((10 + 0.0f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eB], "FLIP");
+			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((11 + 0.0f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eB], "CAM");
+			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((12 + 0.0f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eB], "ARM");
 
 			// Draws the dark track for rows 0 to 9; rows 10 to 12 get theirs from the button loop
 			// below.
 			for (int i = 0; i < numvalwide - 3; i++)
 			{
-				GTA.Native.Function.Call(Hash.DRAW_RECT, graphposY + valsize_w, graphpos_y + (i - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valwidth, valheight, bggraphfgrcolor.R, bggraphfgrcolor.R, bggraphfgrcolor.B, bggraphfgrcolor.A);
+				GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w, graphpos_y + (i - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valwidth, valheight, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
 			}
 
 			float[] RPYTBvalue = new float[5];
@@ -102,70 +101,70 @@ namespace Quadcopter
 
 			// Centre X is the bar centre plus valwidth*(v-1)/2, which keeps the bar's left edge
 			// fixed while its width grows to valwidth*v.
-			GTA.Native.Function.Call(Hash.DRAW_RECT, graphposY + valsize_w + valwidth * (CRPYTBvalue[(int)eRPYTB.eR] - 1) / 2, graphpos_y + ( + 2 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * CRPYTBvalue[(int)eRPYTB.eR], valheight, txtcolors[(int)eRPYTB.eR].R, txtcolors[(int)eRPYTB.eR].G, txtcolors[(int)eRPYTB.eR].B, txtcolors[(int)eRPYTB.eR].A);
-			GTA.Native.Function.Call(Hash.DRAW_RECT, graphposY + valsize_w + valwidth * (CRPYTBvalue[(int)eRPYTB.eP] - 1) / 2, graphpos_y + ( + 4 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * CRPYTBvalue[(int)eRPYTB.eP], valheight, txtcolors[(int)eRPYTB.eP].R, txtcolors[(int)eRPYTB.eP].G, txtcolors[(int)eRPYTB.eP].B, txtcolors[(int)eRPYTB.eP].A);
-			GTA.Native.Function.Call(Hash.DRAW_RECT, graphposY + valsize_w + valwidth * (CRPYTBvalue[(int)eRPYTB.eY] - 1) / 2, graphpos_y + ( + 6 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * CRPYTBvalue[(int)eRPYTB.eY], valheight, txtcolors[(int)eRPYTB.eY].R, txtcolors[(int)eRPYTB.eY].G, txtcolors[(int)eRPYTB.eY].B, txtcolors[(int)eRPYTB.eY].A);
-			GTA.Native.Function.Call(Hash.DRAW_RECT, graphposY + valsize_w + valwidth * (CRPYTBvalue[(int)eRPYTB.eT] - 1) / 2, graphpos_y + ( + 8 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * CRPYTBvalue[(int)eRPYTB.eT], valheight, txtcolors[(int)eRPYTB.eT].R, txtcolors[(int)eRPYTB.eT].G, txtcolors[(int)eRPYTB.eT].B, txtcolors[(int)eRPYTB.eT].A);
+			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (CRPYTBvalue[(int)eRPYTB.eR] - 1) / 2, graphpos_y + ( + 2 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * CRPYTBvalue[(int)eRPYTB.eR], valheight, txtcolors[(int)eRPYTB.eR].R, txtcolors[(int)eRPYTB.eR].G, txtcolors[(int)eRPYTB.eR].B, txtcolors[(int)eRPYTB.eR].A);
+			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (CRPYTBvalue[(int)eRPYTB.eP] - 1) / 2, graphpos_y + ( + 4 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * CRPYTBvalue[(int)eRPYTB.eP], valheight, txtcolors[(int)eRPYTB.eP].R, txtcolors[(int)eRPYTB.eP].G, txtcolors[(int)eRPYTB.eP].B, txtcolors[(int)eRPYTB.eP].A);
+			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (CRPYTBvalue[(int)eRPYTB.eY] - 1) / 2, graphpos_y + ( + 6 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * CRPYTBvalue[(int)eRPYTB.eY], valheight, txtcolors[(int)eRPYTB.eY].R, txtcolors[(int)eRPYTB.eY].G, txtcolors[(int)eRPYTB.eY].B, txtcolors[(int)eRPYTB.eY].A);
+			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (CRPYTBvalue[(int)eRPYTB.eT] - 1) / 2, graphpos_y + ( + 8 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * CRPYTBvalue[(int)eRPYTB.eT], valheight, txtcolors[(int)eRPYTB.eT].R, txtcolors[(int)eRPYTB.eT].G, txtcolors[(int)eRPYTB.eT].B, txtcolors[(int)eRPYTB.eT].A);
 
-			GTA.Native.Function.Call(Hash.DRAW_RECT, graphposY + valsize_w + valwidth * (RPYTBvalue[(int)eRPYTB.eR] - 1) / 2, graphpos_y + ( + 1 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * RPYTBvalue[(int)eRPYTB.eR], valheight, txtcolors[(int)eRPYTB.eR].R, txtcolors[(int)eRPYTB.eR].G, txtcolors[(int)eRPYTB.eR].B, txtcolors[(int)eRPYTB.eR].A);
-			GTA.Native.Function.Call(Hash.DRAW_RECT, graphposY + valsize_w + valwidth * (RPYTBvalue[(int)eRPYTB.eP] - 1) / 2, graphpos_y + ( + 3 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * RPYTBvalue[(int)eRPYTB.eP], valheight, txtcolors[(int)eRPYTB.eP].R, txtcolors[(int)eRPYTB.eP].G, txtcolors[(int)eRPYTB.eP].B, txtcolors[(int)eRPYTB.eP].A);
-			GTA.Native.Function.Call(Hash.DRAW_RECT, graphposY + valsize_w + valwidth * (RPYTBvalue[(int)eRPYTB.eY] - 1) / 2, graphpos_y + ( + 5 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * RPYTBvalue[(int)eRPYTB.eY], valheight, txtcolors[(int)eRPYTB.eY].R, txtcolors[(int)eRPYTB.eY].G, txtcolors[(int)eRPYTB.eY].B, txtcolors[(int)eRPYTB.eY].A);
-			GTA.Native.Function.Call(Hash.DRAW_RECT, graphposY + valsize_w + valwidth * (RPYTBvalue[(int)eRPYTB.eT] - 1) / 2, graphpos_y + ( + 7 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * RPYTBvalue[(int)eRPYTB.eT], valheight, txtcolors[(int)eRPYTB.eT].R, txtcolors[(int)eRPYTB.eT].G, txtcolors[(int)eRPYTB.eT].B, txtcolors[(int)eRPYTB.eT].A);
+			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (RPYTBvalue[(int)eRPYTB.eR] - 1) / 2, graphpos_y + ( + 1 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * RPYTBvalue[(int)eRPYTB.eR], valheight, txtcolors[(int)eRPYTB.eR].R, txtcolors[(int)eRPYTB.eR].G, txtcolors[(int)eRPYTB.eR].B, txtcolors[(int)eRPYTB.eR].A);
+			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (RPYTBvalue[(int)eRPYTB.eP] - 1) / 2, graphpos_y + ( + 3 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * RPYTBvalue[(int)eRPYTB.eP], valheight, txtcolors[(int)eRPYTB.eP].R, txtcolors[(int)eRPYTB.eP].G, txtcolors[(int)eRPYTB.eP].B, txtcolors[(int)eRPYTB.eP].A);
+			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (RPYTBvalue[(int)eRPYTB.eY] - 1) / 2, graphpos_y + ( + 5 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * RPYTBvalue[(int)eRPYTB.eY], valheight, txtcolors[(int)eRPYTB.eY].R, txtcolors[(int)eRPYTB.eY].G, txtcolors[(int)eRPYTB.eY].B, txtcolors[(int)eRPYTB.eY].A);
+			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (RPYTBvalue[(int)eRPYTB.eT] - 1) / 2, graphpos_y + ( + 7 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * RPYTBvalue[(int)eRPYTB.eT], valheight, txtcolors[(int)eRPYTB.eT].R, txtcolors[(int)eRPYTB.eT].G, txtcolors[(int)eRPYTB.eT].B, txtcolors[(int)eRPYTB.eT].A);
 
 			// Settings store deadbands and centres in thousandths, so 50 becomes 0.05 of the stick
 			// range.
-			float[] mdz = { GameSettings.Get.gamepadRollDeadband / 1000f,
+			float[] deadbands = { GameSettings.Get.gamepadRollDeadband / 1000f,
 							GameSettings.Get.gamepadPitchDeadband / 1000f,
 							GameSettings.Get.gamepadYawDeadband / 1000f };
-			float mt = GameSettings.Get.gamepadThrottleCenter / 1000f;
-			float[] dz = { GameSettings.Get.gamepadRollCenter / 1000f,
+			float throttleCenter = GameSettings.Get.gamepadThrottleCenter / 1000f;
+			float[] centers = { GameSettings.Get.gamepadRollCenter / 1000f,
 							GameSettings.Get.gamepadPitchCenter / 1000f,
 							GameSettings.Get.gamepadYawCenter / 1000f };
 			for (int i = 0; i < 3; i++)
 			{
-				float rep, rew;
-				float min = dz[i] - mdz[i];
-				float max = dz[i] + mdz[i];
+				float bandCenter, bandWidth;
+				float min = centers[i] - deadbands[i];
+				float max = centers[i] + deadbands[i];
 				// If the band would start below -1 it is clipped: with centre -0.95 and half-width
 				// 0.1, min is -1.05, giving centre -0.975 and width 0.075.
 				if (min < -1)
 				{
-					rep = dz[i] - (min + 1) / 2;
-					rew = mdz[i] + (min + 1) / 2;
+					bandCenter = centers[i] - (min + 1) / 2;
+					bandWidth = deadbands[i] + (min + 1) / 2;
 				}
 				else if (max > 1)
 				{
-					rep = dz[i] - (max - 1) / 2;
-					rew = mdz[i] - (max - 1) / 2;
+					bandCenter = centers[i] - (max - 1) / 2;
+					bandWidth = deadbands[i] - (max - 1) / 2;
 				}
 				else
 				{
-					rep = dz[i];
-					rew = mdz[i];
+					bandCenter = centers[i];
+					bandWidth = deadbands[i];
 				}
 
-				// The band is drawn at rep/2 relative to the bar centre, so a value in -1..1 maps
-				// across half the bar width on each side.
-				GTA.Native.Function.Call(Hash.DRAW_RECT, graphposY + valsize_w + valwidth * rep / 2, graphpos_y + (i * 2 - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valwidth * rew, valheight * 6, bggraphrlmcolor.R, bggraphrlmcolor.G, bggraphrlmcolor.B, bggraphrlmcolor.A);
-				GTA.Native.Function.Call(Hash.DRAW_RECT, graphposY + valsize_w + valwidth * dz[i] / 2, graphpos_y + (i * 2 - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valheight / a_w, valheight * 6, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
-				GTA.Native.Function.Call(Hash.DRAW_RECT, graphposY + valsize_w, graphpos_y + (i * 2 + 1 - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valheight / a_w, valheight * 6, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
+				// The band is drawn at bandCenter/2 relative to the bar centre, so a value in -1..1
+				// maps across half the bar width on each side.
+				GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * bandCenter / 2, graphpos_y + (i * 2 - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valwidth * bandWidth, valheight * 6, bggraphrlmcolor.R, bggraphrlmcolor.G, bggraphrlmcolor.B, bggraphrlmcolor.A);
+				GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * centers[i] / 2, graphpos_y + (i * 2 - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valheight / a_w, valheight * 6, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
+				GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w, graphpos_y + (i * 2 + 1 - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valheight / a_w, valheight * 6, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
 			}
 
 			// Throttle has no deadband, so only its centre tick is drawn on row 6 and a zero tick
 			// on row 7.
-			GTA.Native.Function.Call(Hash.DRAW_RECT, graphposY + valsize_w + valwidth * mt / 2, graphpos_y + (6 - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valheight / a_w, valheight * 6, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
-			GTA.Native.Function.Call(Hash.DRAW_RECT, graphposY + valsize_w, graphpos_y + (7 - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valheight / a_w, valheight * 6, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
+			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * throttleCenter / 2, graphpos_y + (6 - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valheight / a_w, valheight * 6, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
+			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w, graphpos_y + (7 - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valheight / a_w, valheight * 6, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
 
 			// Buttons 0 to 4 map to rows 8 to 12 in label order: FIRE, UNSTUCK, FLIP, CAM, ARM.
 			for (int i = 0; i < 5; i++)
 			{
 				if (gamepad.RawButtons[i])
 				{
-					GTA.Native.Function.Call(Hash.DRAW_RECT, graphposY + valsize_w, graphpos_y + ((i + 8) - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valwidth, valheight, txtcolors[(int)eRPYTB.eB].R, txtcolors[(int)eRPYTB.eB].G, txtcolors[(int)eRPYTB.eB].B, txtcolors[(int)eRPYTB.eB].A);
+					GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w, graphpos_y + ((i + 8) - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valwidth, valheight, txtcolors[(int)eRPYTB.eB].R, txtcolors[(int)eRPYTB.eB].G, txtcolors[(int)eRPYTB.eB].B, txtcolors[(int)eRPYTB.eB].A);
 				}
 				else
 				{
-					GTA.Native.Function.Call(Hash.DRAW_RECT, graphposY + valsize_w, graphpos_y + ((i + 8) - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valwidth, valheight, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
+					GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w, graphpos_y + ((i + 8) - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valwidth, valheight, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
 				}
 			}
 		}

@@ -38,7 +38,7 @@ namespace Quadcopter
                 return;
             if (drone != null)
             {
-                menu.OpenCloseLastMenuMenu();
+                menu.OpenCloseLastMenu();
                 return;
             }
             GameSettings.Get.LoadSettings();

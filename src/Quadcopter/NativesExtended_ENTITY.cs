@@ -20,18 +20,18 @@ namespace Quadcopter
         public static void APPLY_FORCE_TO_ENTITY_CENTER_OF_MASS(GTA.Entity entity, Vector3 force, bool isDirRel, bool isStrong, bool isMassRel)
         {
             // Bit 0 is the only flag bit set, and only when isStrong is true.
-            uint ffFlag = 0;
+            uint forceType = 0;
 
             if (isStrong)
-                ffFlag |= 1 << 0;
+                forceType |= 1 << 0;
 
-            Function.Call(Hash.APPLY_FORCE_TO_ENTITY_CENTER_OF_MASS, entity, ffFlag, force.X, force.Y, force.Z, false, isDirRel, isMassRel,false);
+            Function.Call(Hash.APPLY_FORCE_TO_ENTITY_CENTER_OF_MASS, entity, forceType, force.X, force.Y, force.Z, false, isDirRel, isMassRel,false);
         }
 
         //https://docs.fivem.net/natives/?_0x68F9758D
         public static void APPLY_MOMENTUM_TO_ENTITY(GTA.Entity entity, Vector3 momentum, int boneIndex, bool isStrong, bool isMassRel)
         {
-            const float opAngle = 0.5f;
+            const float leverArm = 0.5f;
             Vector3 cross;
             float ls = momentum.LengthSquared();
             // Returns before a zero-length cross product could reach Normalize below.
@@ -51,23 +51,22 @@ namespace Quadcopter
                 flags |= 1 << 0;
 
 
-            int opFlag = (int)flags;
-            int opType = boneIndex;
-            bool addInitOffs = false;
-            bool useFallback = true;
-            bool fallbackDet = true;
+            int forceType = (int)flags;
+            bool isDirectionRel = false;
+            bool ignoreUpVec = true;
+            bool isForceRel = true;
             bool separation = false;
             bool useLnFrm = true;
 
-            Vector3 opOffs = result * 1f;
-            Vector3 opTgtUpVec = cross * opAngle;
+            Vector3 force = result;
+            Vector3 offset = cross * leverArm;
 
-            Function.Call(Hash.APPLY_FORCE_TO_ENTITY, entity, opFlag, opOffs.X, opOffs.Y, opOffs.Z, opTgtUpVec.X, opTgtUpVec.Y, opTgtUpVec.Z, opType, addInitOffs, useFallback, fallbackDet, separation, useLnFrm);
+            Function.Call(Hash.APPLY_FORCE_TO_ENTITY, entity, forceType, force.X, force.Y, force.Z, offset.X, offset.Y, offset.Z, boneIndex, isDirectionRel, ignoreUpVec, isForceRel, separation, useLnFrm);
             // Both vectors are negated, so the two calls sum to no net push and only their turning
             // effect remains.
-            opOffs = result * -1f;
-            opTgtUpVec = cross * (-1f * opAngle);
-            Function.Call(Hash.APPLY_FORCE_TO_ENTITY, entity, opFlag, opOffs.X, opOffs.Y, opOffs.Z, opTgtUpVec.X, opTgtUpVec.Y, opTgtUpVec.Z, opType, addInitOffs, useFallback, fallbackDet, separation, useLnFrm);
+            force = -result;
+            offset = cross * -leverArm;
+            Function.Call(Hash.APPLY_FORCE_TO_ENTITY, entity, forceType, force.X, force.Y, force.Z, offset.X, offset.Y, offset.Z, boneIndex, isDirectionRel, ignoreUpVec, isForceRel, separation, useLnFrm);
 
         }
     }

@@ -14,7 +14,7 @@ namespace Quadcopter {
         /// </summary>
         public byte[] Data { get; private set; }
         public int SampleRate { get; private set; }
-        public ALFormat SoundFormat1 { get; private set; }
+        public ALFormat SoundFormat { get; private set; }
 
         public void LoadFromFile(string path) {
             using (BinaryReader reader = new BinaryReader(File.OpenRead(path))) {
@@ -70,13 +70,13 @@ namespace Quadcopter {
                 }
 
                 if (channels == 1 && bits == 8) {
-                    SoundFormat1 = ALFormat.Mono8;
+                    SoundFormat = ALFormat.Mono8;
                 } else if (channels == 1 && bits == 16) {
-                    SoundFormat1 = ALFormat.Mono16;
+                    SoundFormat = ALFormat.Mono16;
                 } else if (channels == 2 && bits == 8) {
-                    SoundFormat1 = ALFormat.Stereo8;
+                    SoundFormat = ALFormat.Stereo8;
                 } else if (channels == 2 && bits == 16) {
-                    SoundFormat1 = ALFormat.Stereo16;
+                    SoundFormat = ALFormat.Stereo16;
                 } else {
                     throw new InvalidDataException(path + ": " + channels + " channels of " + bits + " bits is not supported");
                 }

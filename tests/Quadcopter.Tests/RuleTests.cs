@@ -13,7 +13,8 @@ using Control = GTA.Control;
 namespace Quadcopter.Tests
 {
     /// <summary>
-    /// The rules the jobs rest on: rates, pad mapping, wave files, settings files, PID and throttle.
+    /// The rules the flight, the menu and the settings rest on: rates, pad mapping, wave files,
+    /// settings files, PID and throttle.
     /// </summary>
     public class RuleTests : HostTest
     {
@@ -138,7 +139,7 @@ namespace Quadcopter.Tests
             wave.LoadFromFile(path);
             File.Delete(path);
 
-            Assert.Equal(format, wave.SoundFormat1);
+            Assert.Equal(format, wave.SoundFormat);
             Assert.Equal(22050, wave.SampleRate);
             Assert.Equal(new byte[] { 1, 2, 3, 4 }, wave.Data);
         }

@@ -15,9 +15,9 @@ using Control = GTA.Control;
 namespace Quadcopter.Tests
 {
     /// <summary>
-    /// One test a job, driving the mod as the host does: keys, pad controls and frames.
+    /// Drives the mod as a player does through the host: keys, pad controls and frames.
     /// </summary>
-    public class JobTests : HostTest
+    public class PlayTests : HostTest
     {
         [Fact]
         public void F5StartsDroneModeWithItsPartsPilotBlipAndFirstPersonCamera()
