@@ -44,12 +44,11 @@ namespace Quadcopter {
 
             ALC10.alcMakeContextCurrent(alContext);
             CheckContextError("Could not make OpenAL context current", alDevice);
-            return;
         }
 
         public void Destroy() {
             // Sources go first, because OpenAL won't delete a buffer still attached to a source.
-            AL10.alDeleteSources(2 * NUM_PROP, source);
+            AL10.alDeleteSources(NUM_RPM * NUM_PROP, source);
             AL10.alDeleteBuffers(NUM_RPM, buffer);
             // The context is unbound before it is destroyed, because OpenAL won't destroy the
             // current context.
@@ -108,7 +107,7 @@ namespace Quadcopter {
             AL10.alGenBuffers(1, out buffer[(int)slot]);
             CheckError("Could not alGenBuffers", alDevice);
 
-            AL10.alBufferData(buffer[(int)slot], (int)waveFile.SoundFormat, waveFile.Data, waveFile.Data.Length, (int)waveFile.SampleRate);
+            AL10.alBufferData(buffer[(int)slot], (int)waveFile.SoundFormat, waveFile.Data, waveFile.Data.Length, waveFile.SampleRate);
             CheckError("Could not alBufferData", alDevice);
         }
 
@@ -186,8 +185,7 @@ namespace Quadcopter {
         public void Pause() {
             for (int i = 0; i < NUM_PROP; i++) {
                 for (int k = 0; k < NUM_RPM; k++) {
-                    AL10.alSourcePause(source[4 * k + i]);
-                    AL10.alSourcePause(source[4 * k + i]);
+                    AL10.alSourcePause(source[NUM_PROP * k + i]);
                 }
             }
         }

@@ -32,7 +32,7 @@ namespace Quadcopter {
             // animation.
             radioController.AttachTo(ped.Bones[Bone.SkelRightHand], new Vector3(0.16f, 0.07f, -0.12f), new Vector3(180.0f, 105.0f, 5.0f));
 
-            cam = World.CreateCamera(ped.Position, ped.Rotation, (float)GameSettings.Get.camClone1CloseFOV);
+            cam = World.CreateCamera(ped.Position, ped.Rotation, GameSettings.Get.camClone1CloseFOV);
             cam.NearClip = 0.6f;
             cam.AttachTo(ped, new Vector3(0, 0f, 0.8f));
 

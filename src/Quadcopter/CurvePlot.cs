@@ -50,8 +50,8 @@ namespace Quadcopter
 				val[ePi, i] = -1 + (i + 0.0f) * 2 / NUM_POINTS;
 				// Roll and yaw are shifted by a third and two thirds of a step so the three dot
 				// series interleave when the curves overlap.
-				val[eRi, i] = -1 + (i + 0.33333334f) * 2 / NUM_POINTS;
-				val[eYi, i] = -1 + (i + 0.6666667f) * 2 / NUM_POINTS;
+				val[eRi, i] = -1 + (i + 1f / 3) * 2 / NUM_POINTS;
+				val[eYi, i] = -1 + (i + 2f / 3) * 2 / NUM_POINTS;
 			}
 
 			current = new float[6];
@@ -92,7 +92,6 @@ namespace Quadcopter
 
 		public void Draw()
 		{
-			Color[] rpycolors = { Color.FromArgb(200, 255, 0, 0), Color.FromArgb(200, 0, 255, 0), Color.FromArgb(200, 255, 0, 255), Color.FromArgb(200, 255, 255, 0), Color.FromArgb(200, 255, 165, 0) };
 			Color[] ydrcolors = { Color.FromArgb(200, 0, 255, 0), Color.FromArgb(200, 255, 0, 0), Color.FromArgb(200, 0, 0, 255) }; // y, x, z (pitch, roll, yaw)
 			Color bgrcolor = Color.FromArgb(80, 0, 0, 0);
 			Color bgcolor = Color.FromArgb(120, 0, 0, 0);

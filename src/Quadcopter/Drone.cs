@@ -50,7 +50,7 @@ namespace Quadcopter
         Vector3 camDefaultOffsetLocal; // default offset from the gimbal
         PID_Quat pidRot;
         Quaternion slerpRot;
-        float[] prop = new float[4];
+        float[] prop = new float[NUM_PROP];
         // -----------------
 
         // audio engine
@@ -64,7 +64,7 @@ namespace Quadcopter
         Prop[] modelArms;
         Prop[] modelProps;
         bool isFxEnabled;
-        int[,] ptfx = new int[4, 2];
+        int[,] ptfx = new int[NUM_PROP, 2];
         ParticleEffectAsset fxAsset;
         ParticleEffect[,] fxTrails;
         // --------------
@@ -289,7 +289,7 @@ namespace Quadcopter
             audio.PlaySources();
 
             // init propellers pos
-            propPosGlobal = new Vector3[4];
+            propPosGlobal = new Vector3[NUM_PROP];
             // setup front right, front left, rear left, rear right positions
             propPosLocal = new Vector3[] {
                 new Vector3(0.5f, 0.5f, 0),
@@ -297,7 +297,7 @@ namespace Quadcopter
                 new Vector3(-0.5f, -0.5f, 0),
                 new Vector3(-0.5f, 0.5f, 0)
             };
-            prop = new float[4];
+            prop = new float[NUM_PROP];
 
             // Physics
             // -------
@@ -370,7 +370,7 @@ namespace Quadcopter
             if (!m.IsLoaded)
             {
                 // object cannot be requested, it doesn't exist and will never be created
-                return new Model((string)null);
+                return new Model(null);
             }
             if (collision)
             {
@@ -380,7 +380,7 @@ namespace Quadcopter
                 {
                     // model requested and loaded
                     // collision model requested and not loaded
-                    return new Model((string)null);
+                    return new Model(null);
                 }
             }
             return m;
@@ -396,7 +396,7 @@ namespace Quadcopter
             Model droneModel = RequestModel("prop_c4_final", false);
             Model armModel = RequestModel("prop_microphone_02", false);
             Model propModel = RequestModel("p_ld_frisbee_01", false);
-            Model noModel = new Model((string)null);
+            Model noModel = new Model(null);
             // Every model is checked before any prop is created, so a missing model aborts without
             // leaving entities behind.
             if (colliderModel == noModel || droneModel == noModel || armModel == noModel || propModel == noModel)
@@ -404,7 +404,7 @@ namespace Quadcopter
 
             // Every drone-frame rotation is combined with this turn before it reaches the
             // collider, and with its conjugate to convert back.
-            colliderRotLocal = Quaternion.RotationAxis(new Vector3(0, 0, 1), Utils.DegToRad(-90)) /* local rotation */;
+            colliderRotLocal = Quaternion.RotationAxis(Vector3.UnitZ, Utils.DegToRad(-90)) /* local rotation */;
             collider = World.CreateProp(colliderModel, position, rotation, true, true);
             if (collider == null)
                 return false;
@@ -426,8 +426,8 @@ namespace Quadcopter
             modelBody.AttachTo(collider, new Vector3(0.025f, 0, 0.01f), new Vector3(-90, -90, 0));
             modelBody.IsVisible = true;
             // Arms
-            modelArms = new Prop[4];
-            for (int i = 0; i < 4; i++)
+            modelArms = new Prop[NUM_PROP];
+            for (int i = 0; i < NUM_PROP; i++)
             {
                 modelArms[i] = World.CreateProp("prop_microphone_02", Vector3.Zero, true, true);
                 // Arms and propellers have collision disabled. They ride on the collider and do
@@ -470,8 +470,8 @@ namespace Quadcopter
             float[] yPos = { 0.171f, 0.17f, -0.17f, -0.171f };
             const float zPos = 0.015f;
             float[] xPos = { 0.089f, -0.162f, -0.162f, 0.089f };
-            modelProps = new Prop[4];
-            for (int i = 0; i < 4; i++)
+            modelProps = new Prop[NUM_PROP];
+            for (int i = 0; i < NUM_PROP; i++)
             {
                 modelProps[i] = World.CreateProp("p_ld_frisbee_01", Vector3.Zero, true, true);
                 modelProps[i].IsCollisionEnabled = false;
@@ -643,8 +643,8 @@ namespace Quadcopter
 
                 float zRotOffset = -90;
                 Vector3 rot = new Vector3(0, zRotOffset, 0);
-                fxTrails = new ParticleEffect[4, 2];
-                for (int i = 0; i < 4; i++)
+                fxTrails = new ParticleEffect[NUM_PROP, 2];
+                for (int i = 0; i < NUM_PROP; i++)
                 {
                     Vector3 offset = new Vector3(0, xOffset[i], yOffset[i]);
                     fxTrails[i, 0] = World.CreateParticleEffect(fxAsset, "scr_golf_ball_trail", collider,
@@ -654,7 +654,7 @@ namespace Quadcopter
                 // This blocks the whole script for half a second, so the second trail on each
                 // rotor starts later than the first.
                 Script.Wait(500);
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < NUM_PROP; i++)
                 {
                     Vector3 offset = new Vector3(0, xOffset[i], yOffset[i]);
                     fxTrails[i, 1] = World.CreateParticleEffect(fxAsset, "scr_golf_ball_trail", collider,
@@ -706,7 +706,7 @@ namespace Quadcopter
             Vector3 force;
             Vector3 direction = currentState.vel.Normalized;
             // Drag of magnitude dragCoef * |v|^2 against the motion, as ApplyDragThrust sizes it.
-            force = -1.0f * direction * dragCoef * currentState.vel.LengthSquared();
+            force = -direction * dragCoef * currentState.vel.LengthSquared();
             NativesExtended_ENTITY.APPLY_FORCE_TO_ENTITY_CENTER_OF_MASS(collider, force, false, false, true);
 
             // Thrust acts along the drone's own up axis, so tilting the drone turns part of it
@@ -737,7 +737,7 @@ namespace Quadcopter
             // check min and max to clamp
             float max = 0.0f;
             float min = 1.0f;
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < NUM_PROP; i++)
             {
                 if (prop[i] > max)
                 {
@@ -751,7 +751,7 @@ namespace Quadcopter
             // If one of the props is negative , clamp to 0 the others
             if (min < 0)
             {
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < NUM_PROP; i++)
                 {
                     prop[i] += -min;
                 }
@@ -760,7 +760,7 @@ namespace Quadcopter
             // If one of the props is greater than 1 , divide all by max
             if (max > 1.0)
             {
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < NUM_PROP; i++)
                 {
                     prop[i] /= max;
                 }
@@ -808,7 +808,7 @@ namespace Quadcopter
 
         void UpdateAudioSources()
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < NUM_PROP; i++)
             {
                 // The sources are indexed like propPosLocal and prop[], which work in the
                 // collider's axes, so each sound plays at the rotor whose speed it reflects.

@@ -1,7 +1,6 @@
 using GTA;
 using GTA.Math;
 using GTA.Native;
-using System.Security.Cryptography;
 using System.Windows.Forms;
 
 namespace Quadcopter {

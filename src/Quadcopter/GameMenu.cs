@@ -261,9 +261,7 @@ namespace Quadcopter {
             // the player can always switch modes.
             cameraSubMenu.DisableAllItems();
             cameraSubMenu.ReenableItem(itemCameraMode);
-            // Index 0 is the "Drone 1st Person" entry, the same mode that the later branches
-            // compare by enum name.
-            if ((int)set.camMode == 0) {
+            if (set.camMode == GameSettings.CameraMode.FirstPerson) {
                 // 1st person
                 cameraSubMenu.ReenableItem(itemCameraDrone1FOV);
                 cameraSubMenu.ReenableItem(itemCameraDrone1Tilt);
@@ -772,12 +770,11 @@ namespace Quadcopter {
             if (item == itemGameplayInvincible) {
                 // Invincibility is pushed onto the player character immediately. The wanted flag
                 // is only stored here.
-                GTA.Game.Player.Character.IsInvincible = set.gameplayIsInvincible;
+                Game.Player.Character.IsInvincible = set.gameplayIsInvincible;
             }
         }
 
         private void CreateItemsMenuExit() {
-            GameSettings set = GameSettings.Get;
             itemExitBackToPlayer = new UIMenuItem("Go back to player", "Exit drone mode and go back to start location.");
             itemExitTeleport = new UIMenuItem("Teleport player here", "Exit drone mode but teleport player to current location.");
 

@@ -49,7 +49,7 @@ namespace Quadcopter
             float yaw = (float)Math.Atan2(qx, qy);
 
             // Components are ordered pitch, roll, yaw, in degrees.
-            return new Vector3(pitch * (180.0f / (float)Math.PI), roll * (180.0f / (float)Math.PI), yaw * (180.0f / (float)Math.PI));
+            return new Vector3(RadToDeg(pitch), RadToDeg(roll), RadToDeg(yaw));
         }
 
         /// <summary>
