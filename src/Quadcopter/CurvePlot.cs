@@ -32,7 +32,7 @@ namespace Quadcopter
 
 			// Rows 0-2 hold deg/sec outputs and rows 3-5 the matching stick inputs in -1..1, so
 			// row i and row i+3 form one axis; the first three row indices also pick the colour in
-			// ydrcolors.
+			// axisColors.
 			val = new float[6, NUM_POINTS]; // pitch, roll, yaw, in % and deg/sec
 
 			ePv = 0;
@@ -92,7 +92,7 @@ namespace Quadcopter
 
 		public void Draw()
 		{
-			Color[] ydrcolors = { Color.FromArgb(200, 0, 255, 0), Color.FromArgb(200, 255, 0, 0), Color.FromArgb(200, 0, 0, 255) }; // y, x, z (pitch, roll, yaw)
+			Color[] axisColors = { Color.FromArgb(200, 0, 255, 0), Color.FromArgb(200, 255, 0, 0), Color.FromArgb(200, 0, 0, 255) }; // y, x, z (pitch, roll, yaw)
 			Color bgrcolor = Color.FromArgb(80, 0, 0, 0);
 			Color bgcolor = Color.FromArgb(120, 0, 0, 0);
 
@@ -122,24 +122,24 @@ namespace Quadcopter
 			// is 0.06 of the text size lower.
 			float posText_Y = graphpos_y + (linesize - 0.5f * graphsize);
 
-			NativesExtended_UI.DRAW_TEXT(posText_X, posText_Y, txtSizeGlobal, fontNum, ydrcolors[ePv], "PITCH");
-			NativesExtended_UI.DRAW_TEXT(posValue_X, posText_Y, txtSizeGlobal, fontNum, ydrcolors[ePv], "" + maxPitch);
+			NativesExtended_UI.DRAW_TEXT(posText_X, posText_Y, txtSizeGlobal, fontNum, axisColors[ePv], "PITCH");
+			NativesExtended_UI.DRAW_TEXT(posValue_X, posText_Y, txtSizeGlobal, fontNum, axisColors[ePv], "" + maxPitch);
 
 			posText_Y += txtSizeGlobal * 0.06f;
-			NativesExtended_UI.DRAW_TEXT(posText_X, posText_Y, txtSizeGlobal, fontNum, ydrcolors[eRv], "ROLL");
-			NativesExtended_UI.DRAW_TEXT(posValue_X, posText_Y, txtSizeGlobal, fontNum, ydrcolors[eRv], "" + maxRoll);
+			NativesExtended_UI.DRAW_TEXT(posText_X, posText_Y, txtSizeGlobal, fontNum, axisColors[eRv], "ROLL");
+			NativesExtended_UI.DRAW_TEXT(posValue_X, posText_Y, txtSizeGlobal, fontNum, axisColors[eRv], "" + maxRoll);
 
 			posText_Y += txtSizeGlobal * 0.06f;
-			NativesExtended_UI.DRAW_TEXT(posText_X, posText_Y, txtSizeGlobal, fontNum, ydrcolors[eYv], "YAW");
-			NativesExtended_UI.DRAW_TEXT(posValue_X, posText_Y, txtSizeGlobal, fontNum, ydrcolors[eYv], "" + maxYaw);
+			NativesExtended_UI.DRAW_TEXT(posText_X, posText_Y, txtSizeGlobal, fontNum, axisColors[eYv], "YAW");
+			NativesExtended_UI.DRAW_TEXT(posValue_X, posText_Y, txtSizeGlobal, fontNum, axisColors[eYv], "" + maxYaw);
 
 			for (int i = 0; i < NUM_POINTS; i++)
 			{
 				// Y is subtracted because screen coordinates grow downward, so positive rates are
 				// drawn above the centre line.
-				NativesExtended_UI.DRAW_DOT(graphpos_x + 0.5f * graphsize * val[ePi, i] / a_w, graphpos_y - 0.5f * graphsize * val[ePv, i] / max, dotradius, ydrcolors[ePv]);
-				NativesExtended_UI.DRAW_DOT(graphpos_x + 0.5f * graphsize * val[eRi, i] / a_w, graphpos_y - 0.5f * graphsize * val[eRv, i] / max, dotradius, ydrcolors[eRv]);
-				NativesExtended_UI.DRAW_DOT(graphpos_x + 0.5f * graphsize * val[eYi, i] / a_w, graphpos_y - 0.5f * graphsize * val[eYv, i] / max, dotradius, ydrcolors[eYv]);
+				NativesExtended_UI.DRAW_DOT(graphpos_x + 0.5f * graphsize * val[ePi, i] / a_w, graphpos_y - 0.5f * graphsize * val[ePv, i] / max, dotradius, axisColors[ePv]);
+				NativesExtended_UI.DRAW_DOT(graphpos_x + 0.5f * graphsize * val[eRi, i] / a_w, graphpos_y - 0.5f * graphsize * val[eRv, i] / max, dotradius, axisColors[eRv]);
+				NativesExtended_UI.DRAW_DOT(graphpos_x + 0.5f * graphsize * val[eYi, i] / a_w, graphpos_y - 0.5f * graphsize * val[eYv, i] / max, dotradius, axisColors[eYv]);
 			}
 			// The live dot takes the sticks as GamePad gives them to flight, already inverted, so it
 			// sits on the curve the drone actually follows.
@@ -151,9 +151,9 @@ namespace Quadcopter
 			current[eRv] = rates.CalculateDegSecRoll(current[eRi]);
 			current[eYv] = rates.CalculateDegSecYaw(current[eYi]);
 
-			NativesExtended_UI.DRAW_DOT(graphpos_x + 0.5f * graphsize * current[ePi] / a_w, graphpos_y - 0.5f * graphsize * current[ePv] / max, dotradius * 3, ydrcolors[ePv]);
-			NativesExtended_UI.DRAW_DOT(graphpos_x + 0.5f * graphsize * current[eRi] / a_w, graphpos_y - 0.5f * graphsize * current[eRv] / max, dotradius * 3, ydrcolors[eRv]);
-			NativesExtended_UI.DRAW_DOT(graphpos_x + 0.5f * graphsize * current[eYi] / a_w, graphpos_y - 0.5f * graphsize * current[eYv] / max, dotradius * 3, ydrcolors[eYv]);
+			NativesExtended_UI.DRAW_DOT(graphpos_x + 0.5f * graphsize * current[ePi] / a_w, graphpos_y - 0.5f * graphsize * current[ePv] / max, dotradius * 3, axisColors[ePv]);
+			NativesExtended_UI.DRAW_DOT(graphpos_x + 0.5f * graphsize * current[eRi] / a_w, graphpos_y - 0.5f * graphsize * current[eRv] / max, dotradius * 3, axisColors[eRv]);
+			NativesExtended_UI.DRAW_DOT(graphpos_x + 0.5f * graphsize * current[eYi] / a_w, graphpos_y - 0.5f * graphsize * current[eYv] / max, dotradius * 3, axisColors[eYv]);
 		}
 	}
 }

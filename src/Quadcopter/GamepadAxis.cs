@@ -45,7 +45,7 @@ namespace Quadcopter
 			int fontNum = 0;
 			float txtSizeGlobal = graphsize_w * 0.8f;
 			float valheight = 0.005f;
-			int numvalwide = 13;
+			int numRows = 13;
 
 			float a_w = GTA.Native.Function.Call<float>(Hash.GET_ASPECT_RATIO, false);
 
@@ -65,21 +65,21 @@ namespace Quadcopter
 
 			// Row r is centred at graphpos_y + (r - 6.5 + 0.5) * height / 13; axis labels use rows
 			// 0, 2, 4 and 6, button labels rows 8 to 12.
-			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((0 + 0.5f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eR], "ROLL");
-			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((2 + 0.5f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eP], "PITCH");
-			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((4 + 0.5f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eY], "YAW");
-			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((6 + 0.5f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eT], "THROTTLE");
-			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((8 + 0.0f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eB], "FIRE");
-			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((9 + 0.0f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eB], "UNSTUCK");
-			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((10 + 0.0f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eB], "FLIP");
-			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((11 + 0.0f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eB], "CAM");
-			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((12 + 0.0f - numvalwide / 2f) + 0.5f) * graphsize_h / numvalwide - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eB], "ARM");
+			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((0 + 0.5f - numRows / 2f) + 0.5f) * graphsize_h / numRows - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eR], "ROLL");
+			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((2 + 0.5f - numRows / 2f) + 0.5f) * graphsize_h / numRows - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eP], "PITCH");
+			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((4 + 0.5f - numRows / 2f) + 0.5f) * graphsize_h / numRows - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eY], "YAW");
+			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((6 + 0.5f - numRows / 2f) + 0.5f) * graphsize_h / numRows - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eT], "THROTTLE");
+			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((8 + 0.0f - numRows / 2f) + 0.5f) * graphsize_h / numRows - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eB], "FIRE");
+			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((9 + 0.0f - numRows / 2f) + 0.5f) * graphsize_h / numRows - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eB], "UNSTUCK");
+			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((10 + 0.0f - numRows / 2f) + 0.5f) * graphsize_h / numRows - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eB], "FLIP");
+			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((11 + 0.0f - numRows / 2f) + 0.5f) * graphsize_h / numRows - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eB], "CAM");
+			NativesExtended_UI.DRAW_TEXT(contentLeftX, graphpos_y + ((12 + 0.0f - numRows / 2f) + 0.5f) * graphsize_h / numRows - txtSizeGlobal * 0.04f, txtSizeGlobal, fontNum, txtcolors[(int)eRPYTB.eB], "ARM");
 
 			// Draws the dark track for rows 0 to 9; rows 10 to 12 get theirs from the button loop
 			// below.
-			for (int i = 0; i < numvalwide - 3; i++)
+			for (int i = 0; i < numRows - 3; i++)
 			{
-				GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w, graphpos_y + (i - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valwidth, valheight, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
+				GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w, graphpos_y + (i - numRows / 2f + 0.5f) * graphsize_h / numRows, valwidth, valheight, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
 			}
 
 			float[] RPYTBvalue = new float[5];
@@ -101,15 +101,15 @@ namespace Quadcopter
 
 			// Centre X is the bar centre plus valwidth*(v-1)/2, which keeps the bar's left edge
 			// fixed while its width grows to valwidth*v.
-			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (CRPYTBvalue[(int)eRPYTB.eR] - 1) / 2, graphpos_y + ( + 2 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * CRPYTBvalue[(int)eRPYTB.eR], valheight, txtcolors[(int)eRPYTB.eR].R, txtcolors[(int)eRPYTB.eR].G, txtcolors[(int)eRPYTB.eR].B, txtcolors[(int)eRPYTB.eR].A);
-			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (CRPYTBvalue[(int)eRPYTB.eP] - 1) / 2, graphpos_y + ( + 4 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * CRPYTBvalue[(int)eRPYTB.eP], valheight, txtcolors[(int)eRPYTB.eP].R, txtcolors[(int)eRPYTB.eP].G, txtcolors[(int)eRPYTB.eP].B, txtcolors[(int)eRPYTB.eP].A);
-			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (CRPYTBvalue[(int)eRPYTB.eY] - 1) / 2, graphpos_y + ( + 6 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * CRPYTBvalue[(int)eRPYTB.eY], valheight, txtcolors[(int)eRPYTB.eY].R, txtcolors[(int)eRPYTB.eY].G, txtcolors[(int)eRPYTB.eY].B, txtcolors[(int)eRPYTB.eY].A);
-			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (CRPYTBvalue[(int)eRPYTB.eT] - 1) / 2, graphpos_y + ( + 8 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * CRPYTBvalue[(int)eRPYTB.eT], valheight, txtcolors[(int)eRPYTB.eT].R, txtcolors[(int)eRPYTB.eT].G, txtcolors[(int)eRPYTB.eT].B, txtcolors[(int)eRPYTB.eT].A);
+			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (CRPYTBvalue[(int)eRPYTB.eR] - 1) / 2, graphpos_y + ( + 2 - numRows / 2f - 1f + 0.5f) * graphsize_h / numRows, valwidth * CRPYTBvalue[(int)eRPYTB.eR], valheight, txtcolors[(int)eRPYTB.eR].R, txtcolors[(int)eRPYTB.eR].G, txtcolors[(int)eRPYTB.eR].B, txtcolors[(int)eRPYTB.eR].A);
+			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (CRPYTBvalue[(int)eRPYTB.eP] - 1) / 2, graphpos_y + ( + 4 - numRows / 2f - 1f + 0.5f) * graphsize_h / numRows, valwidth * CRPYTBvalue[(int)eRPYTB.eP], valheight, txtcolors[(int)eRPYTB.eP].R, txtcolors[(int)eRPYTB.eP].G, txtcolors[(int)eRPYTB.eP].B, txtcolors[(int)eRPYTB.eP].A);
+			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (CRPYTBvalue[(int)eRPYTB.eY] - 1) / 2, graphpos_y + ( + 6 - numRows / 2f - 1f + 0.5f) * graphsize_h / numRows, valwidth * CRPYTBvalue[(int)eRPYTB.eY], valheight, txtcolors[(int)eRPYTB.eY].R, txtcolors[(int)eRPYTB.eY].G, txtcolors[(int)eRPYTB.eY].B, txtcolors[(int)eRPYTB.eY].A);
+			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (CRPYTBvalue[(int)eRPYTB.eT] - 1) / 2, graphpos_y + ( + 8 - numRows / 2f - 1f + 0.5f) * graphsize_h / numRows, valwidth * CRPYTBvalue[(int)eRPYTB.eT], valheight, txtcolors[(int)eRPYTB.eT].R, txtcolors[(int)eRPYTB.eT].G, txtcolors[(int)eRPYTB.eT].B, txtcolors[(int)eRPYTB.eT].A);
 
-			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (RPYTBvalue[(int)eRPYTB.eR] - 1) / 2, graphpos_y + ( + 1 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * RPYTBvalue[(int)eRPYTB.eR], valheight, txtcolors[(int)eRPYTB.eR].R, txtcolors[(int)eRPYTB.eR].G, txtcolors[(int)eRPYTB.eR].B, txtcolors[(int)eRPYTB.eR].A);
-			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (RPYTBvalue[(int)eRPYTB.eP] - 1) / 2, graphpos_y + ( + 3 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * RPYTBvalue[(int)eRPYTB.eP], valheight, txtcolors[(int)eRPYTB.eP].R, txtcolors[(int)eRPYTB.eP].G, txtcolors[(int)eRPYTB.eP].B, txtcolors[(int)eRPYTB.eP].A);
-			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (RPYTBvalue[(int)eRPYTB.eY] - 1) / 2, graphpos_y + ( + 5 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * RPYTBvalue[(int)eRPYTB.eY], valheight, txtcolors[(int)eRPYTB.eY].R, txtcolors[(int)eRPYTB.eY].G, txtcolors[(int)eRPYTB.eY].B, txtcolors[(int)eRPYTB.eY].A);
-			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (RPYTBvalue[(int)eRPYTB.eT] - 1) / 2, graphpos_y + ( + 7 - numvalwide / 2f - 1f + 0.5f) * graphsize_h / numvalwide, valwidth * RPYTBvalue[(int)eRPYTB.eT], valheight, txtcolors[(int)eRPYTB.eT].R, txtcolors[(int)eRPYTB.eT].G, txtcolors[(int)eRPYTB.eT].B, txtcolors[(int)eRPYTB.eT].A);
+			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (RPYTBvalue[(int)eRPYTB.eR] - 1) / 2, graphpos_y + ( + 1 - numRows / 2f - 1f + 0.5f) * graphsize_h / numRows, valwidth * RPYTBvalue[(int)eRPYTB.eR], valheight, txtcolors[(int)eRPYTB.eR].R, txtcolors[(int)eRPYTB.eR].G, txtcolors[(int)eRPYTB.eR].B, txtcolors[(int)eRPYTB.eR].A);
+			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (RPYTBvalue[(int)eRPYTB.eP] - 1) / 2, graphpos_y + ( + 3 - numRows / 2f - 1f + 0.5f) * graphsize_h / numRows, valwidth * RPYTBvalue[(int)eRPYTB.eP], valheight, txtcolors[(int)eRPYTB.eP].R, txtcolors[(int)eRPYTB.eP].G, txtcolors[(int)eRPYTB.eP].B, txtcolors[(int)eRPYTB.eP].A);
+			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (RPYTBvalue[(int)eRPYTB.eY] - 1) / 2, graphpos_y + ( + 5 - numRows / 2f - 1f + 0.5f) * graphsize_h / numRows, valwidth * RPYTBvalue[(int)eRPYTB.eY], valheight, txtcolors[(int)eRPYTB.eY].R, txtcolors[(int)eRPYTB.eY].G, txtcolors[(int)eRPYTB.eY].B, txtcolors[(int)eRPYTB.eY].A);
+			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * (RPYTBvalue[(int)eRPYTB.eT] - 1) / 2, graphpos_y + ( + 7 - numRows / 2f - 1f + 0.5f) * graphsize_h / numRows, valwidth * RPYTBvalue[(int)eRPYTB.eT], valheight, txtcolors[(int)eRPYTB.eT].R, txtcolors[(int)eRPYTB.eT].G, txtcolors[(int)eRPYTB.eT].B, txtcolors[(int)eRPYTB.eT].A);
 
 			// Settings store deadbands and centres in thousandths, so 50 becomes 0.05 of the stick
 			// range.
@@ -145,26 +145,26 @@ namespace Quadcopter
 
 				// The band is drawn at bandCenter/2 relative to the bar centre, so a value in -1..1
 				// maps across half the bar width on each side.
-				GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * bandCenter / 2, graphpos_y + (i * 2 - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valwidth * bandWidth, valheight * 6, bggraphrlmcolor.R, bggraphrlmcolor.G, bggraphrlmcolor.B, bggraphrlmcolor.A);
-				GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * centers[i] / 2, graphpos_y + (i * 2 - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valheight / a_w, valheight * 6, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
-				GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w, graphpos_y + (i * 2 + 1 - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valheight / a_w, valheight * 6, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
+				GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * bandCenter / 2, graphpos_y + (i * 2 - numRows / 2f + 0.5f) * graphsize_h / numRows, valwidth * bandWidth, valheight * 6, bggraphrlmcolor.R, bggraphrlmcolor.G, bggraphrlmcolor.B, bggraphrlmcolor.A);
+				GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * centers[i] / 2, graphpos_y + (i * 2 - numRows / 2f + 0.5f) * graphsize_h / numRows, valheight / a_w, valheight * 6, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
+				GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w, graphpos_y + (i * 2 + 1 - numRows / 2f + 0.5f) * graphsize_h / numRows, valheight / a_w, valheight * 6, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
 			}
 
 			// Throttle has no deadband, so only its centre tick is drawn on row 6 and a zero tick
 			// on row 7.
-			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * throttleCenter / 2, graphpos_y + (6 - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valheight / a_w, valheight * 6, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
-			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w, graphpos_y + (7 - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valheight / a_w, valheight * 6, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
+			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w + valwidth * throttleCenter / 2, graphpos_y + (6 - numRows / 2f + 0.5f) * graphsize_h / numRows, valheight / a_w, valheight * 6, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
+			GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w, graphpos_y + (7 - numRows / 2f + 0.5f) * graphsize_h / numRows, valheight / a_w, valheight * 6, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
 
 			// Buttons 0 to 4 map to rows 8 to 12 in label order: FIRE, UNSTUCK, FLIP, CAM, ARM.
 			for (int i = 0; i < 5; i++)
 			{
 				if (gamepad.RawButtons[i])
 				{
-					GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w, graphpos_y + ((i + 8) - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valwidth, valheight, txtcolors[(int)eRPYTB.eB].R, txtcolors[(int)eRPYTB.eB].G, txtcolors[(int)eRPYTB.eB].B, txtcolors[(int)eRPYTB.eB].A);
+					GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w, graphpos_y + ((i + 8) - numRows / 2f + 0.5f) * graphsize_h / numRows, valwidth, valheight, txtcolors[(int)eRPYTB.eB].R, txtcolors[(int)eRPYTB.eB].G, txtcolors[(int)eRPYTB.eB].B, txtcolors[(int)eRPYTB.eB].A);
 				}
 				else
 				{
-					GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w, graphpos_y + ((i + 8) - numvalwide / 2f + 0.5f) * graphsize_h / numvalwide, valwidth, valheight, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
+					GTA.Native.Function.Call(Hash.DRAW_RECT, contentLeftX + valsize_w, graphpos_y + ((i + 8) - numRows / 2f + 0.5f) * graphsize_h / numRows, valwidth, valheight, bggraphfgrcolor.R, bggraphfgrcolor.G, bggraphfgrcolor.B, bggraphfgrcolor.A);
 				}
 			}
 		}

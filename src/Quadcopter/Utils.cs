@@ -35,18 +35,18 @@ namespace Quadcopter
         // https://gamedev.stackexchange.com/questions/187857/how-do-i-get-the-pitch-yaw-roll-from-a-quaternion
         public static Vector3 QuaternionToEuler(Quaternion q) // returns Euler angles from a quaternion
         {
-            // Expects a unit quaternion. If qz leaves -1..1, Asin returns NaN for pitch. The
+            // Expects a unit quaternion. If pitchSin leaves -1..1, Asin returns NaN for pitch. The
             // identity (0,0,0,1) gives (0,0,0).
-            float qx = -2f * (q.X * q.Y - q.W * q.Z);
-            float qy = (q.W * q.W) - (q.X * q.X) + (q.Y * q.Y) - (q.Z * q.Z);
-            float qz = 2f * (q.Y * q.Z + q.W * q.X);
-            float qw = -2f * (q.X * q.Z - q.W * q.Y);
-            float qv = (q.W * q.W) - (q.X * q.X) - (q.Y * q.Y) + (q.Z * q.Z);
+            float yawSin = -2f * (q.X * q.Y - q.W * q.Z);
+            float yawCos = (q.W * q.W) - (q.X * q.X) + (q.Y * q.Y) - (q.Z * q.Z);
+            float pitchSin = 2f * (q.Y * q.Z + q.W * q.X);
+            float rollSin = -2f * (q.X * q.Z - q.W * q.Y);
+            float rollCos = (q.W * q.W) - (q.X * q.X) - (q.Y * q.Y) + (q.Z * q.Z);
 
             // angles are in radians. Convert to degrees if desired
-            float pitch = (float)Math.Asin(qz);
-            float roll = (float)Math.Atan2(qw, qv);
-            float yaw = (float)Math.Atan2(qx, qy);
+            float pitch = (float)Math.Asin(pitchSin);
+            float roll = (float)Math.Atan2(rollSin, rollCos);
+            float yaw = (float)Math.Atan2(yawSin, yawCos);
 
             // Components are ordered pitch, roll, yaw, in degrees.
             return new Vector3(RadToDeg(pitch), RadToDeg(roll), RadToDeg(yaw));
@@ -58,14 +58,14 @@ namespace Quadcopter
         /// </summary>
         public static Vector3 QuaternionToEulerRad(Quaternion q) // returns Euler angles from a quaternion
         {
-            float qx = -2f * (q.X * q.Y - q.W * q.Z);
-            float qy = (q.W * q.W) - (q.X * q.X) + (q.Y * q.Y) - (q.Z * q.Z);
-            float qz = 2f * (q.Y * q.Z + q.W * q.X);
-            float qw = -2f * (q.X * q.Z - q.W * q.Y);
-            float qv = (q.W * q.W) - (q.X * q.X) - (q.Y * q.Y) + (q.Z * q.Z);
-            float pitch = (float)Math.Asin(qz);
-            float roll = (float)Math.Atan2(qw, qv);
-            float yaw = (float)Math.Atan2(qx, qy);
+            float yawSin = -2f * (q.X * q.Y - q.W * q.Z);
+            float yawCos = (q.W * q.W) - (q.X * q.X) + (q.Y * q.Y) - (q.Z * q.Z);
+            float pitchSin = 2f * (q.Y * q.Z + q.W * q.X);
+            float rollSin = -2f * (q.X * q.Z - q.W * q.Y);
+            float rollCos = (q.W * q.W) - (q.X * q.X) - (q.Y * q.Y) + (q.Z * q.Z);
+            float pitch = (float)Math.Asin(pitchSin);
+            float roll = (float)Math.Atan2(rollSin, rollCos);
+            float yaw = (float)Math.Atan2(yawSin, yawCos);
 
             return new Vector3(pitch, roll, yaw);
         }
